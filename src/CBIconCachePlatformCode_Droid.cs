@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 
 using ElteNex.Data;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ElteNex.Droid.CBIconCachePlatformCode_Droid))]
 namespace ElteNex.Droid
 {
     public class CBIconCachePlatformCode_Droid : ICBIconCachePlatformCode

@@ -7,6 +7,7 @@ using ElteNex.Data;
 using ElteNex.Views.Menu;
 using SkiaSharp;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ElteNex.Droid.CBMenuButtonCachePlatformCode_Droid))]
 namespace ElteNex.Droid
 {
     /// <summary>
@@ -159,7 +160,7 @@ namespace ElteNex.Droid
         {
             var folder = GetSubMenuImageFolder(true);
             var filePath = Path.Combine(folder, fileName);
-            FileStream opStream = File.OpenWrite(filePath);
+            FileStream opStream = File.Create(filePath);
             imageData.SaveTo(opStream);
             await opStream.FlushAsync();
             opStream.Close();
@@ -318,8 +319,8 @@ namespace ElteNex.Droid
                         Android.Manifest.Permission.ReadExternalStorage
                     };
 
-            var writePermissionGranted = true;
-            var readPermissionGranted = true;
+            var writePermissionGranted = false;
+            var readPermissionGranted = false;
 
             // The runtime check applies only from API level 19.
             if ((int)Build.VERSION.SdkInt >= 19)

@@ -1,9 +1,6 @@
 using ElteNex.Data;
-using ElteNex.HardwareFeatures;
-using ElteNex.HardwareFeatures.BarcodeScanning.CameraScannerEmbedded;
 using ElteNex.HardwareFeatures.RFID;
 using ElteNex.TransactionControls;
-using ElteNex.Views.Dialogs;
 using Com.Zebra.Rfid.Api3;
 using Xamarin.Forms;
 

@@ -6,6 +6,7 @@ using Android.Widget;
 using ElteNex.TransactionControls;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ElteNex.Droid.CBTransactionPlatformCode_Droid))]
 namespace ElteNex.Droid
 {
     /// <summary>

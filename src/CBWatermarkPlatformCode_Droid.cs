@@ -6,6 +6,7 @@ using Android.Content;
 using Android.OS;
 using ElteNex.Data;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ElteNex.Droid.CBWatermarkPlatformCode_Droid))]
 namespace ElteNex.Droid
 {
     /// <summary>

@@ -9,6 +9,7 @@ using Android.Views;
 using Android.Views.InputMethods;
 
 
+[assembly: Xamarin.Forms.Dependency(typeof(ElteNex.Droid.ElteNex_Droid))]
 namespace ElteNex.Droid
 {
     public class ElteNex_Droid : IElteNex
@@ -260,7 +261,7 @@ namespace ElteNex.Droid
             {
                 Directory.CreateDirectory(idSubDir);
             }
-            docFileStream = System.IO.File.OpenWrite(fileName);
+            docFileStream = System.IO.File.Create(fileName);
             docFilePath = fileName;
             return true;
         }
@@ -312,10 +313,12 @@ namespace ElteNex.Droid
 
         public void TurnOnKeyboardScreenShrinking()
         {
+            MainActivity.Instance.TurnOnKeyboardScreenShrinking();
         }
 
         public void TurnOffKeyboardScreenShrinking()
         {
+            MainActivity.Instance.TurnOffKeyboardScreenShrinking();
         }
 
         public string GetAppVersion()

@@ -8,6 +8,7 @@ using ElteNex.Data;
 using Plugin.CurrentActivity;
 using SkiaSharp;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ElteNex.Droid.FontCachePlatformCode_Droid))]
 namespace ElteNex.Droid
 {
     public class FontCachePlatformCode_Droid : IFontCachePlatformCode

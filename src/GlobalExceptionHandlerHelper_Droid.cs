@@ -4,9 +4,10 @@ using Android.Util;
 using Android.OS;
 using Java.Lang;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ElteNex.Droid.GlobalExceptionHandlerHelper_Droid))]
 namespace ElteNex.Droid
 {
-    public class GlobalExceptionHandlerHelper_Droid
+    public class GlobalExceptionHandlerHelper_Droid : IGlobalExceptionHandlerHelper
     {
         /// <summary>
         /// Replaces the single listener on the shared handler, so the last caller wins.

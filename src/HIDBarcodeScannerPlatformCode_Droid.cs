@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using ElteNex.HardwareFeatures.HIDBarcodeScanner;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ElteNex.Droid.HIDBarcodeScannerPlatformCode_Droid))]
 namespace ElteNex.Droid
 {
     /// <summary>

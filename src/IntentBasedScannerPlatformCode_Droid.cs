@@ -1,5 +1,6 @@
 using ElteNex.HardwareFeatures.IntentBasedScanning;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ElteNex.Droid.IntentBasedScannerPlatformCode_Droid))]
 namespace ElteNex.Droid
 {
     public class IntentBasedScannerPlatformCode_Droid : IIntentBasedScannerControllerPlatformCode

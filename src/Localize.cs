@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Threading;
 using ElteNex.Data;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ElteNex.Droid.Localize))]
 namespace ElteNex.Droid
 {
     /// <summary>

@@ -9,28 +9,17 @@ using Android.Widget;
 using Android.OS;
 using Java.IO;
 using System.Threading.Tasks;
-using Java.Util.Concurrent;
-using Android.Icu.Util;
-using Android.Icu.Text;
 using Java.Lang;
 using Plugin.CurrentActivity;
 using Plugin.Permissions;
-using Android.Hardware.Camera2;
-using Android.Bluetooth;
 using Java.Util;
 using Stream = System.IO.Stream;
 using Exception = System.Exception;
 using ElteNex.Data;
-using ElteNex.ComponentSettings;
 using Android.Graphics;
 using Xamarin.Forms.Platform.Android;
-using ElteNex.Diagnostics;
-using Android.Media;
-using Android.OS.Storage;
-using ElteNex.PlatformSpecificCode;
 using System.Runtime;
 using ElteNex.HardwareFeatures.IntentBasedScanning;
-using ElteNex.HardwareFeatures.CameraFlash;
 using Android.Support.V4.Content;
 
 
@@ -45,6 +34,7 @@ namespace ElteNex.Droid
     {
         public const string JalvaTorScanIntentActionName = "com.garvavan.cbappsscan";
         public const int WriteDownloadsDirPermissionRequestId = 1001;
+        public const int PickVideoRequestId = 1002;
 
 
         internal static MainActivity Instance { get; private set; }
@@ -56,6 +46,8 @@ namespace ElteNex.Droid
         public bool DataWedgeScannerIsOkToSuspend { get; set; }
 
         public IIntentBasedScannerController IntentBasedScannerController { get; set; }
+
+        public TaskCompletionSource<string> PickVideoTaskCompletionSource { get; set; }
 
 
         private CBBroadcastReceiver cbBroadcastReceiver;
@@ -153,6 +145,16 @@ namespace ElteNex.Droid
         {
             this.UnregisterReceiver(cbBroadcastReceiver);
             base.OnPause();
+        }
+
+        protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+            base.OnActivityResult(requestCode, resultCode, data);
+            // The picked file's Uri, or null when the pick was cancelled.
+            if (requestCode == PickVideoRequestId)
+            {
+                PickVideoTaskCompletionSource.SetResult(resultCode == Result.Ok ? data?.Data?.ToString() : null);
+            }
         }
 
         private void TaskScheduler_UnobservedTaskException(object sender, System.Threading.Tasks.UnobservedTaskExceptionEventArgs e)

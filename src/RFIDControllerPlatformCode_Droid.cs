@@ -6,6 +6,7 @@ using Android.App;
 using ElteNex.HardwareFeatures.RFID;
 using Com.Zebra.Rfid.Api3;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ElteNex.Droid.RFIDControllerPlatformCode_Droid))]
 namespace ElteNex.Droid
 {
 	public class RFIDControllerPlatformCode_Droid : Java.Lang.Object, IRFIDControllerPlatformCode, Readers.IRFIDReaderEventHandler, IRfidEventsListener 
@@ -270,14 +271,13 @@ namespace ElteNex.Droid
         {
 			CBRFIDReader_Droid reader = new CBRFIDReader_Droid()
 			{
+				Idx = readers.Count,
 				Name = readerDevice.Name,
 				HostName = readerDevice.RFIDReader.HostName,
 				Address = readerDevice.Address,
 				ZebraReaderDevice = readerDevice,
 				ZebraRfidReader = readerDevice.RFIDReader
 			};
-			// This reader is not given an Idx, so it keeps the default value.
-			// RFIDReaderDisappeared later reports that Idx rather than its list position.
 			readers.Add(reader);
 			parentController.ReaderAppeared(readers.IndexOf(reader), reader);
 		}
@@ -296,8 +296,9 @@ namespace ElteNex.Droid
 				if (reader != null)
 				{
 					readers.Remove(reader);
-					// The index reported is the stored Idx. After any removal, list positions no
-					// longer match Idx for the entries that follow.
+					// The readers after it move up one place, so each Idx stays its list position.
+					for (int i = reader.Idx; i < readers.Count; i++)
+						readers[i].Idx = i;
 					parentController.ReaderDisappeared(reader.Idx, reader);
 				}
 			}

@@ -1,10 +1,233 @@
 #pragma warning disable 1591
+[assembly: global::Android.Runtime.ResourceDesignerAttribute("ElteNex.Droid.Resource", IsApplication=true)]
+
 namespace ElteNex.Droid
 {
 	public partial class Resource
 	{
+		public partial class Dimension
+		{
+			
+			// aapt resource value: 0x7f060000
+			public const int StandardRetinaDisplayDimensions = 2131099648;
+			
+			static Dimension()
+			{
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Dimension()
+			{
+			}
+		}
+		
+		public partial class Drawable
+		{
+			
+			// aapt resource value: 0x7f070000
+			public const int icon = 2131165184;
+			
+			static Drawable()
+			{
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Drawable()
+			{
+			}
+		}
+		
+		public partial class Id
+		{
+			
+			// aapt resource value: 0x7f080000
+			public const int hscView = 2131230720;
+			
+			static Id()
+			{
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Id()
+			{
+			}
+		}
+		
+		public partial class Layout
+		{
+			
+			// aapt resource value: 0x7f0b0000
+			public const int CBDataGridControl_Droid = 2131427328;
+			
+			// aapt resource value: 0x7f0b0001
+			public const int Tabbar = 2131427329;
+			
+			// aapt resource value: 0x7f0b0002
+			public const int Toolbar = 2131427330;
+			
+			static Layout()
+			{
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout()
+			{
+			}
+		}
+		
 		public partial class Styleable
 		{
+			
+			public static int[] ActionBar;
+			
+			public static int[] ActionBarLayout;
+			
+			public static int[] ActionMenuItemView;
+			
+			public static int[] ActionMenuView;
+			
+			public static int[] ActionMode;
+			
+			public static int[] ActivityChooserView;
+			
+			public static int[] AlertDialog;
+			
+			public static int[] AnimatedStateListDrawableCompat;
+			
+			public static int[] AnimatedStateListDrawableItem;
+			
+			public static int[] AnimatedStateListDrawableTransition;
+			
+			public static int[] AppBarLayout;
+			
+			public static int[] AppBarLayoutStates;
+			
+			public static int[] AppBarLayout_Layout;
+			
+			public static int[] AppCompatImageView;
+			
+			public static int[] AppCompatSeekBar;
+			
+			public static int[] AppCompatTextHelper;
+			
+			public static int[] AppCompatTextView;
+			
+			public static int[] AppCompatTheme;
+			
+			public static int[] BottomAppBar;
+			
+			public static int[] BottomNavigationView;
+			
+			public static int[] BottomSheetBehavior_Layout;
+			
+			public static int[] ButtonBarLayout;
+			
+			public static int[] CardView;
+			
+			public static int[] Chip;
+			
+			public static int[] ChipGroup;
+			
+			public static int[] CollapsingToolbarLayout;
+			
+			public static int[] CollapsingToolbarLayout_Layout;
+			
+			public static int[] ColorStateListItem;
+			
+			public static int[] CompoundButton;
+			
+			public static int[] CoordinatorLayout;
+			
+			public static int[] CoordinatorLayout_Layout;
+			
+			public static int[] DesignTheme;
+			
+			public static int[] DrawerArrowToggle;
+			
+			public static int[] FloatingActionButton;
+			
+			public static int[] FloatingActionButton_Behavior_Layout;
+			
+			public static int[] FlowLayout;
+			
+			public static int[] FontFamily;
+			
+			public static int[] FontFamilyFont;
+			
+			public static int[] ForegroundLinearLayout;
+			
+			public static int[] GradientColor;
+			
+			public static int[] GradientColorItem;
+			
+			public static int[] ItemsViewRendererTheme;
+			
+			public static int[] LinearLayoutCompat;
+			
+			public static int[] LinearLayoutCompat_Layout;
+			
+			public static int[] ListPopupWindow;
+			
+			public static int[] MaterialButton;
+			
+			public static int[] MaterialCardView;
+			
+			public static int[] MaterialComponentsTheme;
+			
+			public static int[] MediaRouteButton;
+			
+			public static int[] MenuGroup;
+			
+			public static int[] MenuItem;
+			
+			public static int[] MenuView;
+			
+			public static int[] NavigationView;
+			
+			public static int[] PopupWindow;
+			
+			public static int[] PopupWindowBackgroundState;
+			
+			public static int[] RecycleListView;
+			
+			public static int[] RecyclerView;
+			
+			public static int[] ScrimInsetsFrameLayout;
+			
+			public static int[] ScrollingViewBehavior_Layout;
+			
+			public static int[] SearchView;
+			
+			public static int[] Snackbar;
+			
+			public static int[] SnackbarLayout;
+			
+			public static int[] Spinner;
+			
+			public static int[] StateListDrawable;
+			
+			public static int[] StateListDrawableItem;
+			
+			public static int[] SwitchCompat;
+			
+			public static int[] TabItem;
+			
+			public static int[] TabLayout;
+			
+			public static int[] TextAppearance;
+			
+			public static int[] TextInputLayout;
+			
+			public static int[] ThemeEnforcement;
+			
+			public static int[] Toolbar;
+			
+			public static int[] View;
+			
+			public static int[] ViewBackgroundHelper;
+			
+			public static int[] ViewStubCompat;
+			
 			static Styleable()
 			{
 				ActionBar = new int[] { 2130903089, 2130903090, 2130903091, 2130903186, 2130903187, 2130903188, 2130903189, 2130903190, 2130903191, 2130903205, 2130903210, 2130903211, 2130903222, 2130903265, 2130903270, 2130903275, 2130903276, 2130903278, 2130903288, 2130903298, 2130903333, 2130903358, 2130903375, 2130903379, 2130903380, 2130903426, 2130903429, 2130903498, 2130903508 };

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Android.Graphics.Drawables;
 using Android.Widget;
 using Android.Content;
 using Android.Support.V7.Widget;

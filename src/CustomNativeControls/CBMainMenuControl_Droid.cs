@@ -131,9 +131,8 @@ namespace ElteNex.Droid.CustomNativeControls
             if (!duringInitialDraw)
             {
                 // Fades the new layer in from fully transparent while sliding it 30 pixels down
-                // and right back to the origin, over 15 frames. It ends at X = 0, not at the page
-                // offset set above.
-                renderLayer.SetupAnimation(-30.0f, -30.0f, 0.0f, 0.0f, 0.0f, 1.0f, 15);
+                // and right back to the page offset set above, over 15 frames.
+                renderLayer.SetupAnimation(renderLayer.CurrX - 30.0f, -30.0f, 0.0f, renderLayer.CurrX, 0.0f, 1.0f, 15);
             }
             
             // Add render layer
@@ -503,13 +502,9 @@ namespace ElteNex.Droid.CustomNativeControls
                     {
                         if (renderLayer.BackButtonRenderTarget != null)
                         {
-                            int numberOfPages = System.Math.Max(1, menuView.ViewModel.LayoutResults.NumberOfPages);
-                            // The canvas is one screen wide, so pageWidth is the screen width
-                            // divided by the number of pages. Taking X modulo pageWidth gives the
-                            // button's on-screen X.
-                            int pageWidth = canvas.Width / numberOfPages;
-                            
-                            float backButtonX = menuView.BackButtonView.ViewModel.PositionAndSize.X % pageWidth;
+                            // X is kept in filmstrip coordinates, one page per canvas width, so
+                            // taking it modulo the canvas width gives the button's on-screen X.
+                            float backButtonX = menuView.BackButtonView.ViewModel.PositionAndSize.X % canvas.Width;
                             float backButtonY = menuView.BackButtonView.ViewModel.PositionAndSize.Y;
 
                             if (menuView.BackButtonView.IsPressed)

@@ -4,6 +4,7 @@ using Xamarin.Forms.Platform.Android;
 using ElteNex.Views.MainMenu;
 
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CBMainMenu), typeof(ElteNex.Droid.CustomNativeControls.CBMainMenu_Renderer_Droid))]
 namespace ElteNex.Droid.CustomNativeControls
 {
   /// <summary>

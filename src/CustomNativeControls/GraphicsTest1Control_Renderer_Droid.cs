@@ -3,6 +3,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ElteNex.GraphicsTestControls;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(GraphicsTestControl1), typeof(ElteNex.Droid.CustomNativeControls.GraphicsTest1Control_Renderer_Droid))]
 namespace ElteNex.Droid.CustomNativeControls
 {
   /// <summary>

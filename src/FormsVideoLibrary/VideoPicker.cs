@@ -4,6 +4,7 @@ using Android.Content;
 using FormsVideoLibrary;
 
 
+[assembly: Xamarin.Forms.Dependency(typeof(ElteNex.Droid.FormsVideoLibrary.VideoPicker))]
 namespace ElteNex.Droid.FormsVideoLibrary
 {
     public class VideoPicker : IVideoPicker
@@ -15,8 +16,9 @@ namespace ElteNex.Droid.FormsVideoLibrary
             videoIntent.SetType("video/*");
             videoIntent.SetAction(Intent.ActionGetContent);
             Activity curActivity = MainActivity.Instance;
-
-            return null;
+            var pick = MainActivity.Instance.PickVideoTaskCompletionSource = new TaskCompletionSource<string>();
+            curActivity.StartActivityForResult(Intent.CreateChooser(videoIntent, "Select Video"), MainActivity.PickVideoRequestId);
+            return pick.Task;
         }
     }
 }

@@ -1,0 +1,9 @@
+using SkiaSharp;
+
+namespace ElteNex.Data
+{
+    public interface IFontCachePlatformCode
+    {
+        SKTypeface GetSkTypefaceForFontAsset(string assetFileName);
+    }
+}
