@@ -10,7 +10,7 @@ using SkiaSharp;
 using Xamarin.Forms;
 using Xunit;
 
-public class AppStartTests
+public class AppStartTests : IDisposable
 {
     static readonly string Personal = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
     static readonly string Settings = Path.Combine(Personal, "settings.txt");
@@ -20,6 +20,11 @@ public class AppStartTests
     public AppStartTests()
     {
         StandInDevice.Reset();
+        Dispose();
+    }
+
+    public void Dispose()
+    {
         foreach (var f in new[] { Settings, SystemConfig, InitialFile })
             if (File.Exists(f))
                 File.Delete(f);

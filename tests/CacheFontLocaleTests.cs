@@ -195,28 +195,22 @@ public class CacheFontLocaleTests
     [InlineData("gsw_LI", "de-CH")]
     [InlineData("fr_XX", "fr")]
     [InlineData("xx_YY", "en")]
-    public void Localize_MapsTheDeviceLocaleToACulture(string deviceLocale, string culture)
-    {
-        var saved = Thread.CurrentThread.CurrentCulture;
-        try
-        {
-            var localize = Start<ILocalize>(deviceLocale);
-            Assert.Equal(culture, localize.GetCurrentCultureInfo().Name);
-        }
-        finally { Thread.CurrentThread.CurrentCulture = saved; }
-    }
+    public void Localize_MapsTheDeviceLocaleToACulture(string deviceLocale, string culture) =>
+        KeepingCultures(() => Assert.Equal(culture, Start<ILocalize>(deviceLocale).GetCurrentCultureInfo().Name));
 
     [Fact]
-    public void Localize_SetLocaleSetsTheThreadsCultures()
+    public void Localize_SetLocaleSetsTheThreadsCultures() => KeepingCultures(() =>
+    {
+        Start<ILocalize>().SetLocale(new CultureInfo("de-DE"));
+        Assert.Equal("de-DE", Thread.CurrentThread.CurrentCulture.Name);
+        Assert.Equal("de-DE", Thread.CurrentThread.CurrentUICulture.Name);
+    });
+
+    // The app sets the thread's cultures from the device locale when it starts.
+    static void KeepingCultures(Action test)
     {
         var saved = (Thread.CurrentThread.CurrentCulture, Thread.CurrentThread.CurrentUICulture);
-        try
-        {
-            var localize = Start<ILocalize>();
-            localize.SetLocale(new CultureInfo("de-DE"));
-            Assert.Equal("de-DE", Thread.CurrentThread.CurrentCulture.Name);
-            Assert.Equal("de-DE", Thread.CurrentThread.CurrentUICulture.Name);
-        }
+        try { test(); }
         finally { (Thread.CurrentThread.CurrentCulture, Thread.CurrentThread.CurrentUICulture) = saved; }
     }
 }

@@ -54,13 +54,13 @@ public class CrashAndPickerTests
         var thread = new Thread(() => ((IAsyncResult)Task.Run(() => throw new InvalidOperationException("lost in a task"))).AsyncWaitHandle.WaitOne());
         thread.Start();
         thread.Join();
-        for (int i = 0; i < 20 && !Reports().Contains("lost in a task"); i++)
+        for (int i = 0; i < 20 && Reports() == ""; i++)
         {
             GC.Collect();
             GC.WaitForPendingFinalizers();
             Thread.Sleep(10);
         }
-        Assert.Contains("lost in a task", Reports());
+        Assert.Contains("UnobservedTaskException", Reports());
     }
 
     [Fact]

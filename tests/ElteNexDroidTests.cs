@@ -7,7 +7,7 @@ using ElteNex.Droid;
 using Xamarin.Forms;
 using Xunit;
 
-public class ElteNexDroidTests
+public class ElteNexDroidTests : IDisposable
 {
     static readonly string Personal = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
     static readonly string Settings = Path.Combine(Personal, "settings.txt");
@@ -15,13 +15,19 @@ public class ElteNexDroidTests
     static readonly string Docs = Path.Combine(Personal, "DownloadedDocs");
     static string InitialFile => Path.Combine(StandInDevice.ExternalStorageDirectory, "Download", "eltenexsettings.xml");
 
-    static IElteNex Started(bool permission = true)
+    // The files are removed after each test too: a later test's app would start with these settings.
+    public void Dispose()
     {
-        StandInDevice.Reset();
-        StandInDevice.PermissionAnswer = permission;
         foreach (var f in new[] { Settings, SystemConfig, InitialFile })
             if (File.Exists(f))
                 File.Delete(f);
+    }
+
+    IElteNex Started(bool permission = true)
+    {
+        StandInDevice.Reset();
+        Dispose();
+        StandInDevice.PermissionAnswer = permission;
         StandInDevice.Launch(typeof(MainActivity).Assembly);
         return DependencyService.Get<IElteNex>();
     }
@@ -119,6 +125,32 @@ public class ElteNexDroidTests
     {
         var e = Started();
         Assert.ThrowsAny<Exception>(() => e.OpenDocumentForBufferedSaving(suffix));
+    }
+
+    // Job 9: while shrinking is on, the page takes the height the keyboard leaves; with it hidden or off, all of it.
+    [Fact]
+    public void KeyboardShrinkingFollowsTheKeyboardWhileOn()
+    {
+        var e = Started();
+        Application.Current.MainPage = new ContentPage { Content = new Entry() };
+        var page = ((Android.Views.ViewGroup)StandInDevice.CurrentActivity.FindViewById(Android.Resource.Id.Content)).GetChildAt(0);
+        e.TurnOnKeyboardScreenShrinking();
+
+        StandInDevice.Tap(540, 960);
+        StandInDevice.DrawFrames();
+        Assert.True(StandInDevice.KeyboardShown);
+        Assert.Equal(1920 - 600, page.Height);
+
+        e.HideKeyboard();
+        StandInDevice.DrawFrames();
+        Assert.False(StandInDevice.KeyboardShown);
+        Assert.Equal(1920, page.Height);
+
+        StandInDevice.Tap(540, 960);
+        e.TurnOffKeyboardScreenShrinking();
+        StandInDevice.DrawFrames();
+        Assert.True(StandInDevice.KeyboardShown);
+        Assert.Equal(1920, page.Height);
     }
 
     // Job 10.

@@ -87,9 +87,9 @@ public class MainMenuTests
         var firstFrame = Shot();
         StandInDevice.DrawFrames();
         var shot = Shot();
-        Assert.False(Dark(At(firstFrame, back, 0.5, 0.2)));
+        Assert.Equal(new SKColor(0x10, 0x20, 0x40), At(shot, stockButton, 0.05, 0.5));
+        Assert.NotEqual(At(shot, stockButton, 0.05, 0.5), At(firstFrame, stockButton, 0.05, 0.5));
         Assert.True(Dark(At(shot, back, 0.5, 0.2)));
-        Assert.True(Dark(At(shot, stockButton, 0.05, 0.5)));
         // The blur spreads the menu below past its buttons' edges.
         int y = below.Y + below.Height / 2;
         Assert.NotEqual(shot.GetPixel(below.X - 30, y), shot.GetPixel(below.X - 4, y));

@@ -21,15 +21,18 @@ public class RfidTests
     {
         Android.StandInDevice.Reset();
         RfidStandIn.Reset();
+        Directory.CreateDirectory(Path.GetDirectoryName(Settings));
+        File.Delete(Settings);
     }
 
     static ReaderDevice Reader(string name, ENUM_TRANSPORT transport = ENUM_TRANSPORT.ServiceSerial, string model = "RFD8500") =>
         RfidStandIn.AddReader(name, "00:00:" + name, "host-" + name, transport, model, 200);
 
-    // The app as users start it, with RFID enabled and the given last reader index in its settings file.
+    // The app as users start it (the storage permission granted at a first start), with RFID enabled and the given
+    // last reader index in its settings file.
     void Start(int savedIdx = -1, bool hid = false, int listed = -1)
     {
-        Directory.CreateDirectory(Path.GetDirectoryName(Settings));
+        Android.StandInDevice.Launch(typeof(ElteNex.Droid.MainActivity).Assembly);
         File.WriteAllLines(Settings, new[] { "10.0.0.1", "80", "p", "N", "N", "", "", "N", "Y", savedIdx.ToString(), hid ? "Y" : "N" });
         Android.StandInDevice.Launch(typeof(ElteNex.Droid.MainActivity).Assembly);
         app = (App)Xamarin.Forms.Application.Current;

@@ -4,13 +4,12 @@ using SkiaSharp;
 
 namespace ElteNex.ViewModels
 {
-    // The whole main menu: its font, its settings and the menu read from the system config.
+    // The whole main menu: its font and the settings of the system config.
     public class CBMainMenuViewModel
     {
         public string PlatformSpecificTextFontFileName { get; } = "Fonts/DejaVuSans.ttf";
         public double TextFontSize { get; set; } = 18;
         public UserSessionData UserSessionData { get; } = new UserSessionData();
-        public CBMainMenuSubMenuButtonViewModel RootMenu { get; set; }
     }
 
     public class CBMainMenuButtonDataModel

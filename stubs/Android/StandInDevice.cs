@@ -126,10 +126,11 @@ namespace Android
                 return;
             }
             // An implicit intent (ACTION_GET_CONTENT or its chooser): the system picker covers the activity and
-            // returns the picked file, or nothing when the user backs out.
+            // returns the picked file, or nothing when the user backs out; the result comes just before OnResume.
             Post(() =>
             {
                 MoveTo(from, 1);
+                MoveTo(from, 2);
                 if (requestCode >= 0)
                 {
                     var data = PickedFile == null ? null : new Intent { Data = Android.Net.Uri.Parse(PickedFile) };
@@ -146,10 +147,13 @@ namespace Android
             var wasTop = activities.Last() == a;
             MoveTo(a, Math.Min(a.State, 2));
             activities.Remove(a);
+            var next = wasTop ? activities.LastOrDefault() : null;
+            if (next != null)
+                MoveTo(next, 2);
             if (a.RequestCode >= 0 && activities.Contains(a.Caller))
                 a.Caller.ActivityResult(a.RequestCode, Result.Canceled, null);
-            if (wasTop && activities.Count > 0)
-                MoveTo(activities.Last(), 3);
+            if (next != null)
+                MoveTo(next, 3);
             MoveTo(a, 0);
         }
 

@@ -26,6 +26,7 @@ namespace Xamarin.Forms
     {
         public static Context Context { get; private set; }
 
+        // Renderers, effects and [Dependency] types are looked up in the activity's assembly and the assemblies it references.
         public static void Init(Context activity, Bundle bundle)
         {
             Context = activity;

@@ -80,9 +80,10 @@ namespace Xamarin.Forms.Platform.Android
         {
             var b = Element.Bounds;
             int l = Px(b.X), t = Px(b.Y), r = Px(b.Right), bottom = Px(b.Bottom);
-            if (b.Width < 0 || b.Height < 0 || (l == Left && t == Top && r == Right && bottom == Bottom)) return;
+            if (b.Width < 0 || b.Height < 0) return;
+            bool moved = l != Left || t != Top || r != Right || bottom != Bottom;
             Layout(l, t, r, bottom);
-            Invalidate();
+            if (moved) Invalidate();
         }
 
         int Px(double units) => (int)Math.Round(units * Density);

@@ -38,8 +38,7 @@ namespace ElteNex.Views.MainMenu
             {
                 mainMenuViewModel.UserSessionData.Settings[(string)setting.Attribute("name")] = (string)setting.Attribute("value");
             }
-            mainMenuViewModel.RootMenu = ReadMenu(config.Element("menu"), mainMenuViewModel);
-            menu.SubMenuViews.Add(new CBMainMenuSubMenuView(menu, mainMenuViewModel.RootMenu));
+            menu.SubMenuViews.Add(new CBMainMenuSubMenuView(menu, ReadMenu(config.Element("menu"), mainMenuViewModel)));
             return menu;
         }
 

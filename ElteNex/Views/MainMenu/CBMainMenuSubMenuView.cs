@@ -32,7 +32,7 @@ namespace ElteNex.Views.MainMenu
         public CBMainMenuSubMenuButtonViewModel ViewModel { get; }
         public List<CBMainMenuMenuButtonView> ChildMenuButtonViews { get; }
         public CBMainMenuMenuButtonView BackButtonView { get; }
-        public bool HasBackButton => ViewModel.Parent is CBMainMenuSubMenuButtonViewModel;
+        bool HasBackButton => ViewModel.Parent is CBMainMenuSubMenuButtonViewModel;
         internal CBMainMenuMenuButtonView TouchedButton { get; set; }
 
         public CBMainMenuSubMenuView(CBMainMenu mainMenu, CBMainMenuSubMenuButtonViewModel viewModel)

@@ -6,7 +6,7 @@ namespace ElteNex.Views.Menu
     // The button images of one sub-menu at one button size, kept back to back in one file.
     public class CBMenuSubMenuSizeMenuButtonCache
     {
-        public string SubMenuId { get; }
+        readonly string subMenuId;
         public int Width { get; }
         public int Height { get; }
         public List<CBMenuSubMenuSizeMenuButtonCacheEntry> ButtonEntries { get; }
@@ -16,7 +16,7 @@ namespace ElteNex.Views.Menu
 
         public CBMenuSubMenuSizeMenuButtonCache(string subMenuId, int width, int height, int buttonCount)
         {
-            SubMenuId = subMenuId;
+            this.subMenuId = subMenuId;
             Width = width;
             Height = height;
             // Every image is Width x Height ARGB ints, so each entry's place in the file is known before reading.
@@ -27,7 +27,7 @@ namespace ElteNex.Views.Menu
             }).ToList();
         }
 
-        public string GetFileName() => $"{SubMenuId}_{Width}x{Height}_{ButtonEntries.Count}.sizecache";
+        public string GetFileName() => $"{subMenuId}_{Width}x{Height}_{ButtonEntries.Count}.sizecache";
     }
 
     public class CBMenuSubMenuSizeMenuButtonCacheEntry

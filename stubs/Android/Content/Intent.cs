@@ -71,8 +71,6 @@ namespace Android.Content
 
         public Bundle GetBundleExtra(string name) => extras?.GetBundle(name);
 
-        internal object GetExtra(string name) => extras?.Get(name);
-
         public static Intent CreateChooser(Intent target, string title) =>
             new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
     }
@@ -81,10 +79,6 @@ namespace Android.Content
     {
         internal readonly List<string> Actions = new List<string>();
         internal readonly List<string> Categories = new List<string>();
-
-        public IntentFilter() { }
-
-        public IntentFilter(string action) { AddAction(action); }
 
         public void AddAction(string action) => Actions.Add(action);
 
@@ -105,8 +99,6 @@ namespace Android.Net
         Uri(string text) { this.text = text; }
 
         public static Uri Parse(string uriString) => new Uri(uriString);
-
-        public string Path => new System.Uri(text, UriKind.RelativeOrAbsolute).IsAbsoluteUri ? new System.Uri(text).LocalPath : text;
 
         public override string ToString() => text;
     }

@@ -9,8 +9,6 @@ namespace Android.Graphics
 
         public Color(int r, int g, int b, int a) { argb = (uint)((a & 255) << 24 | (r & 255) << 16 | (g & 255) << 8 | (b & 255)); }
 
-        internal Color(SKColor c) { argb = (uint)c; }
-
         public static Color Argb(int a, int r, int g, int b) => new Color(r, g, b, a);
 
         public static Color Black => new Color(0, 0, 0, 255);

@@ -5,7 +5,7 @@ namespace Android.Graphics
 {
     public class Shader
     {
-        public enum TileMode { Clamp }
+        public enum TileMode { Clamp = SKShaderTileMode.Clamp }
 
         internal SKShader SKShader;
     }
@@ -14,13 +14,13 @@ namespace Android.Graphics
     {
         public LinearGradient(float x0, float y0, float x1, float y1, Color color0, Color color1, TileMode tile)
         {
-            SKShader = SKShader.CreateLinearGradient(new SKPoint(x0, y0), new SKPoint(x1, y1), new[] { color0.ToSK(), color1.ToSK() }, SKShaderTileMode.Clamp);
+            SKShader = SKShader.CreateLinearGradient(new SKPoint(x0, y0), new SKPoint(x1, y1), new[] { color0.ToSK(), color1.ToSK() }, (SKShaderTileMode)tile);
         }
     }
 
     public class PorterDuff
     {
-        public enum Mode { Clear }
+        public enum Mode { Clear = SKBlendMode.Clear }
     }
 
     public class Xfermode
@@ -30,7 +30,7 @@ namespace Android.Graphics
 
     public class PorterDuffXfermode : Xfermode
     {
-        public PorterDuffXfermode(PorterDuff.Mode mode) { BlendMode = SKBlendMode.Clear; }
+        public PorterDuffXfermode(PorterDuff.Mode mode) { BlendMode = (SKBlendMode)mode; }
     }
 
     public class ColorFilter

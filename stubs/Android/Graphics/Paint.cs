@@ -11,21 +11,21 @@ namespace Android.Graphics
 
         public enum Join { Miter, Round }
 
-        internal readonly SKPaint SKPaint = new SKPaint { Typeface = Typeface.Default.SKTypeface };
+        internal readonly SKPaint SKPaint = new SKPaint();
 
         Typeface typeface = Typeface.Default;
 
-        public Color Color { get => new Color(SKPaint.Color); set => SKPaint.Color = value.ToSK(); }
+        public Color Color { set => SKPaint.Color = value.ToSK(); }
 
-        public int Alpha { get => SKPaint.Color.Alpha; set => SKPaint.Color = SKPaint.Color.WithAlpha((byte)value); }
+        public int Alpha { set => SKPaint.Color = SKPaint.Color.WithAlpha((byte)value); }
 
-        public bool AntiAlias { get => SKPaint.IsAntialias; set => SKPaint.IsAntialias = value; }
+        public bool AntiAlias { set => SKPaint.IsAntialias = value; }
 
-        public float StrokeWidth { get => SKPaint.StrokeWidth; set => SKPaint.StrokeWidth = value; }
+        public float StrokeWidth { set => SKPaint.StrokeWidth = value; }
 
-        public Cap StrokeCap { get => SKPaint.StrokeCap == SKStrokeCap.Round ? Cap.Round : Cap.Butt; set => SKPaint.StrokeCap = value == Cap.Round ? SKStrokeCap.Round : SKStrokeCap.Butt; }
+        public Cap StrokeCap { set => SKPaint.StrokeCap = value == Cap.Round ? SKStrokeCap.Round : SKStrokeCap.Butt; }
 
-        public Join StrokeJoin { get => SKPaint.StrokeJoin == SKStrokeJoin.Round ? Join.Round : Join.Miter; set => SKPaint.StrokeJoin = value == Join.Round ? SKStrokeJoin.Round : SKStrokeJoin.Miter; }
+        public Join StrokeJoin { set => SKPaint.StrokeJoin = value == Join.Round ? SKStrokeJoin.Round : SKStrokeJoin.Miter; }
 
         public float TextSize { get => SKPaint.TextSize; set => SKPaint.TextSize = value; }
 

@@ -10,8 +10,6 @@ namespace Java.Lang
 
         public static implicit operator Object(int value) => new Object { Value = value };
         public static implicit operator Object(string value) => value == null ? null : new Object { Value = value };
-        public static explicit operator int(Object o) => (int)o.Value;
-        public static explicit operator string(Object o) => o?.Value as string;
 
         public override string ToString() => Value?.ToString() ?? base.ToString();
 
@@ -28,8 +26,6 @@ namespace Java.Lang
     public class Throwable : System.Exception
     {
         readonly string trace;
-
-        public Throwable() : this(null) { }
 
         public Throwable(string message) : base(message)
         {
@@ -52,7 +48,6 @@ namespace Java.Lang
 
     public class Exception : Throwable
     {
-        public Exception() { }
         public Exception(string message) : base(message) { }
     }
 
@@ -63,11 +58,7 @@ namespace Java.Lang
 
     public class Thread : Object
     {
-        internal static readonly Thread Main = new Thread("main");
-
-        public Thread(string name) { Name = name; }
-
-        public string Name { get; }
+        internal static readonly Thread Main = new Thread();
 
         public static IUncaughtExceptionHandler DefaultUncaughtExceptionHandler { get; set; }
 
@@ -101,7 +92,5 @@ namespace Java.IO
         public string Path { get; }
 
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
-
-        public override string ToString() => Path;
     }
 }
