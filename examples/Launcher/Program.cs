@@ -19,6 +19,7 @@ static class Program
             else extras[args[i].TrimStart('-')] = args[i + 1];
         }
         StandInDevice.Launch(typeof(ElteNex.Droid.MainActivity).Assembly, extras);
+        ((ElteNex.App)Xamarin.Forms.Application.Current).IntentBasedScannerController.ScanReceived += data => Console.WriteLine("scanned " + data);
         Shot(shot);
         string line;
         while ((line = Console.ReadLine()) != null)
