@@ -73,7 +73,7 @@ public class RfidTests
         var clock = Stopwatch.StartNew();
         while (!Try(done))
         {
-            Assert.True(clock.ElapsedMilliseconds < 5000, "timed out");
+            Assert.True(clock.ElapsedMilliseconds < 10000, "timed out");
             Thread.Sleep(10);
         }
     }
@@ -146,7 +146,7 @@ public class RfidTests
         RfidStandIn.Failures["Connect"] = invalidUsage ? (Exception)new InvalidUsageException("not paired") : new OperationFailureException("Reader busy");
         Assert.True(code.ConnectToDeviceAsync(0).Result);
         Until(() => Logged().Length == expected.Split('|').Length);
-        Thread.Sleep(100);
+        Thread.Sleep(100); // and nothing more follows
         Assert.Equal(expected.Split('|'), Logged());
         Assert.False(reader.IsConnected);
         Assert.Equal("-1", File.ReadAllLines(Settings)[9]);

@@ -1,7 +1,7 @@
 // Stand-in for Android's android.view.MotionEvent (Android platform, not available here).
 namespace Android.Views
 {
-    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3, Outside = 4 }
+    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Outside = 4 }
 
     public sealed class MotionEvent : Java.Lang.Object
     {

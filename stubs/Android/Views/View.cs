@@ -1,6 +1,5 @@
 // Stand-in for Android's android.view.View (Android platform, not available here).
 using System;
-using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Android.Content;
@@ -55,7 +54,7 @@ namespace Android.Views
         // The window's token while the view is in the top activity's content tree, as on Android.
         public IBinder WindowToken => RootView == StandInDevice.CurrentActivity?.ContentView?.RootView ? windowToken : null;
 
-        public View RootView => Parent == null ? this : Parent.RootView;
+        internal View RootView => Parent == null ? this : Parent.RootView;
 
         // One observer per view tree, kept by its root.
         public ViewTreeObserver ViewTreeObserver => RootView.observer ?? (RootView.observer = new ViewTreeObserver());
@@ -104,18 +103,13 @@ namespace Android.Views
 
         public void Layout(int l, int t, int r, int b)
         {
-            int oldW = Width, oldH = Height;
             bool changed = l != Left || t != Top || r != Right || b != Bottom;
             Left = l; Top = t; Right = r; Bottom = b;
-            if (r - l != oldW || b - t != oldH)
-                OnSizeChanged(r - l, b - t, oldW, oldH);
             OnLayout(changed, l, t, r, b);
             if (Parent == null) observer?.DispatchGlobalLayout();
         }
 
         protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom) { }
-
-        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh) { }
 
         // Marks the screen dirty; drawing happens in the device's next frame, never here.
         public void Invalidate() => AnyInvalidated = true;
@@ -211,17 +205,11 @@ namespace Android.Views
             return true;
         }
 
-        // Creates the views that res/layout/<name>.xml names, with their ids; attached to root when one is given.
+        // Creates the views that res/layout/<name>.xml names, with their ids and sizes; added to root when one is given.
         public static View Inflate(Context context, int resource, ViewGroup root)
         {
             var name = context.Resources.GetResourceEntryName(resource);
-            var xml = XDocument.Load(System.IO.Path.Combine(StandInDevice.AppFolder, "Resources", "layout", name + ".xml")).Root;
-            if (xml.Name.LocalName == "merge")
-            {
-                foreach (var child in xml.Elements()) root.AddView(Create(context, child));
-                return root;
-            }
-            var view = Create(context, xml);
+            var view = Create(context, XDocument.Load(System.IO.Path.Combine(StandInDevice.AppFolder, "Resources", "layout", name + ".xml")).Root);
             if (root == null) return view;
             root.AddView(view);
             return root;
@@ -230,14 +218,10 @@ namespace Android.Views
         static View Create(Context context, XElement e)
         {
             var typeName = e.Name.LocalName.Split('.').Last();
-            var type = typeof(View).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName && typeof(View).IsAssignableFrom(t))
-                ?? StandInDevice.AppAssembly.GetTypes().First(t => string.Equals(t.FullName, e.Name.LocalName, StringComparison.OrdinalIgnoreCase));
-            var view = (View)Activator.CreateInstance(type, context);
+            var view = (View)Activator.CreateInstance(typeof(View).Assembly.GetTypes().First(t => t.Name == typeName && typeof(View).IsAssignableFrom(t)), context);
             XNamespace android = "http://schemas.android.com/apk/res/android";
             var id = (string)e.Attribute(android + "id");
             if (id != null) view.Id = Resources.GetIdentifier(id.Substring(id.IndexOf('/') + 1), "id");
-            if (view is Widget.LinearLayout ll && (string)e.Attribute(android + "orientation") == "vertical")
-                ll.Orientation = Widget.Orientation.Vertical;
             view.LayoutParameters = new ViewGroup.LayoutParams(Dimension((string)e.Attribute(android + "layout_width")), Dimension((string)e.Attribute(android + "layout_height")));
             foreach (var child in e.Elements()) ((ViewGroup)view).AddView(Create(context, child));
             return view;
@@ -277,8 +261,6 @@ namespace Android.Views
 
         public class GenericMotionEventArgs : EventArgs
         {
-            public bool Handled { get; set; }
-            public MotionEvent Event { get; }
         }
 
         public class LongClickEventArgs : EventArgs

@@ -120,7 +120,7 @@ namespace Android.Views
                 return base.DispatchTouchEvent(e);
             }
             var target = touchTarget;
-            if (e.Action == MotionEventActions.Up || e.Action == MotionEventActions.Cancel) touchTarget = null;
+            if (e.Action == MotionEventActions.Up) touchTarget = null;
             return target != null ? target.DispatchTouchEvent(e.Offset(-target.Left, -target.Top)) : base.DispatchTouchEvent(e);
         }
 

@@ -87,12 +87,7 @@ namespace Android.Widget
     {
         public FrameLayout(Context context) : base(context) { }
 
-        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
-
-        public new class LayoutParams : MarginLayoutParams
-        {
-            public LayoutParams(int width, int height) : base(width, height) { }
-        }
+        protected override LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent);
     }
 
     // Holds one child at the width it measures with no limit (fillViewport off); what lies beyond is clipped.
