@@ -159,12 +159,12 @@ namespace ElteNex.Droid
 
         private void TaskScheduler_UnobservedTaskException(object sender, System.Threading.Tasks.UnobservedTaskExceptionEventArgs e)
         {
-            GlobalExceptionHandler_Droid.Instance.AnExceptionOccurred("", e.ToString());
+            GlobalExceptionHandler_Droid.Instance.AnExceptionOccurred("", e.Exception.ToString());
         }
 
         private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            GlobalExceptionHandler_Droid.Instance.AnExceptionOccurred("", e.ToString());
+            GlobalExceptionHandler_Droid.Instance.AnExceptionOccurred("", e.ExceptionObject.ToString());
         }
 
         /// <summary>

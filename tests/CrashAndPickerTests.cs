@@ -60,7 +60,7 @@ public class CrashAndPickerTests
             GC.WaitForPendingFinalizers();
             Thread.Sleep(10);
         }
-        Assert.Contains("UnobservedTaskException", Reports());
+        Assert.Contains("lost in a task", Reports());
     }
 
     [Fact]

@@ -76,8 +76,6 @@ namespace Android.Content.Res
 
         public string GetResourceEntryName(int id) => Entry(id).name;
 
-        public string GetResourceTypeName(int id) => Entry(id).type;
-
         internal string GetFilePath(int id)
         {
             var (type, name) = Entry(id);
