@@ -7,7 +7,7 @@ namespace ElteNex.Droid
     /// <summary>
     /// The launcher entry: starts MainActivity with this intent's extras and finishes.
     /// </summary>
-    [Activity(MainLauncher = true, NoHistory = true)]
+    [Activity(MainLauncher = true)]
     public class LauncherActivity : Activity
     {
         protected override void OnCreate(Bundle bundle)

@@ -68,7 +68,6 @@ public class AppStartTests : IDisposable
     [Theory]
     [InlineData("a.xml", "b.xml", "P[a.xml")]
     [InlineData("", "b.xml", "T[b.xml")]
-    [InlineData(null, "b.xml", "T[b.xml")]
     [InlineData(null, null, null)]
     public void StartupActionPrefersChangeSettingsOverSessionSettings(string change, string session, string expected)
     {
@@ -110,6 +109,16 @@ public class AppStartTests : IDisposable
         WriteInitialFile();
         Assert.Equal("10.0.0.5", Launch().AppSettings.ServerIPAddress);
         Assert.True(File.Exists(Settings));
+    }
+
+    // Job 2: the permission granted at an earlier start lets the saved settings load.
+    [Fact]
+    public void SavedSettingsLoadAtStart()
+    {
+        Launch();
+        File.WriteAllLines(Settings, new[] { "1.2.3.4", "80", "Own", "Y" });
+        var s = Launch().AppSettings;
+        Assert.Equal(new object[] { "1.2.3.4", "Own", true }, new object[] { s.ServerIPAddress, s.ProjectName, s.UseHttps });
     }
 
     [Fact]

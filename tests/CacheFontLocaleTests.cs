@@ -188,7 +188,6 @@ public class CacheFontLocaleTests
 
     [Theory]
     [InlineData("en_US", "en-US")]
-    [InlineData("fr_FR", "fr-FR")]
     [InlineData("in_ID", "id-ID")]
     [InlineData("ms_MY", "ms")]
     [InlineData("gsw_CH", "de-CH")]

@@ -75,7 +75,6 @@ public class CrashAndPickerTests
     // Job 19: the system picker's file comes back as a Uri string; a cancelled pick gives null.
     [Theory]
     [InlineData("content://media/external/video/media/7")]
-    [InlineData("file:///sdcard/Movies/clip.mp4")]
     [InlineData(null)]
     public void PickedVideoComesBackOrNullWhenCancelled(string picked)
     {

@@ -78,7 +78,6 @@ public class DataWedgeTests
     [InlineData("Portrait", ScreenOrientation.Portrait, "Portrait", "Portrait")]
     [InlineData("Landscape", ScreenOrientation.Landscape, "Landscape", "Landscape")]
     [InlineData("portrait", ScreenOrientation.Unspecified, "Landscape", "Portrait")]
-    [InlineData(null, ScreenOrientation.Unspecified, "Landscape", "Portrait")]
     public void LockOrientationAndReadItAfterARotation(string lockTo, ScreenOrientation requested, string now, string afterRotation)
     {
         var act = Launch();

@@ -6,7 +6,6 @@ using Android;
 using Android.Views;
 using ElteNex.ViewModels;
 using ElteNex.Views.MainMenu;
-using ElteNex.Views.Menu;
 using SkiaSharp;
 using Xamarin.Forms;
 using Xunit;
@@ -147,13 +146,17 @@ public class MainMenuTests
     {
         var menu = Launch(Config(2, 0));
         var p = menu.TopSubMenuView.ChildMenuButtonViews[1].ViewModel.PositionAndSize;
-        var file = Path.Combine(Personal, "MenuButtonImages", new CBMenuSubMenuSizeMenuButtonCache("main", p.Width, p.Height, 3).GetFileName());
+        var file = Directory.GetFiles(Path.Combine(Personal, "MenuButtonImages"), $"main_*_{p.Width}x{p.Height}_3.sizecache").Single();
         Assert.Equal(3L * p.Width * p.Height * 4, new FileInfo(file).Length);
         // Every image of the file becomes opaque red (ARGB 0xFFFF0000, little-endian ints).
         File.WriteAllBytes(file, Enumerable.Repeat(new byte[] { 0, 0, 0xFF, 0xFF }, 3 * p.Width * p.Height).SelectMany(b => b).ToArray());
 
         Launch(Config(2, 0), keepCache: true);
         Assert.Equal(SKColors.Red, At(Shot(), p, 0.5, 0.5));
+
+        // A renamed button makes another cache: the menu is drawn anew.
+        Launch(Config(2, 0).Replace("text=\"b2\"", "text=\"Returns\""), keepCache: true);
+        Assert.NotEqual(SKColors.Red, At(Shot(), p, 0.5, 0.5));
     }
 
     [Fact]

@@ -8,15 +8,15 @@ namespace ElteNex.TransactionControls
 	{
 		List<View> panels;
 		public List<View> Panels { get => panels; set { panels = value; Show(0); } }
-		public int PanelIndex { get; private set; }
+		int panelIndex;
 
-		public void SwipedLeft() => Show(PanelIndex + 1);
-		public void SwipedRight() => Show(PanelIndex - 1);
+		public void SwipedLeft() => Show(panelIndex + 1);
+		public void SwipedRight() => Show(panelIndex - 1);
 
 		void Show(int index)
 		{
 			if (panels == null || index < 0 || index >= panels.Count) return;
-			PanelIndex = index;
+			panelIndex = index;
 			Content = panels[index];
 		}
 	}

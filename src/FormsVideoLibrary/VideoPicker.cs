@@ -16,6 +16,7 @@ namespace ElteNex.Droid.FormsVideoLibrary
             videoIntent.SetType("video/*");
             videoIntent.SetAction(Intent.ActionGetContent);
             Activity curActivity = MainActivity.Instance;
+
             var pick = MainActivity.Instance.PickVideoTaskCompletionSource = new TaskCompletionSource<string>();
             curActivity.StartActivityForResult(Intent.CreateChooser(videoIntent, "Select Video"), MainActivity.PickVideoRequestId);
             return pick.Task;

@@ -38,7 +38,24 @@ namespace Android
         static readonly List<(BroadcastReceiver receiver, IntentFilter filter)> receivers = new List<(BroadcastReceiver, IntentFilter)>();
         static readonly HashSet<string> granted = new HashSet<string>();
 
-        static StandInDevice() { Reset(); }
+        // Granted permissions outlive the process, as on Android; Reset forgets them.
+        static string GrantsFile => System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "device", "granted-permissions");
+
+        static StandInDevice()
+        {
+            var kept = File.Exists(GrantsFile) ? File.ReadAllLines(GrantsFile) : new string[0];
+            Reset();
+            foreach (var p in kept)
+                Grant(p);
+        }
+
+        static void Grant(string permission)
+        {
+            if (!granted.Add(permission))
+                return;
+            Directory.CreateDirectory(System.IO.Path.GetDirectoryName(GrantsFile));
+            File.WriteAllLines(GrantsFile, granted);
+        }
 
         public static void Reset()
         {
@@ -47,6 +64,7 @@ namespace Android
             PermissionAnswer = true; PickedFile = null; KeyboardHeight = 600;
             lock (gate) { queue.Clear(); pendingAsync = 0; }
             activities.Clear(); receivers.Clear(); granted.Clear();
+            if (File.Exists(GrantsFile)) File.Delete(GrantsFile);
             LastDialog = null; KeyboardShown = false; downTime = 0;
             App = new Application { BaseContext = device };
             DataWedge.Reset();
@@ -315,7 +333,7 @@ namespace Android
             var results = permissions.Select(p => Check(p) == Permission.Granted || (dialog && declared.Contains(p) && PermissionAnswer) ? Permission.Granted : Permission.Denied).ToArray();
             for (int i = 0; i < permissions.Length; i++)
                 if (results[i] == Permission.Granted)
-                    granted.Add(permissions[i]);
+                    Grant(permissions[i]);
             a.OnRequestPermissionsResult(requestCode, permissions, results);
             if (dialog)
                 MoveTo(a, state);

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading.Tasks;
 using ElteNex.Data;
 using ElteNex.ViewModels;
@@ -108,7 +110,10 @@ namespace ElteNex.Views.MainMenu
             }
             if (sizeCache == null || sizeCache.Width != p.Width || sizeCache.Height != p.Height)
             {
-                var cache = new CBMenuSubMenuSizeMenuButtonCache(ViewModel.DataModel.ButtonId, p.Width, p.Height, ChildMenuButtonViews.Count);
+                // The buttons' texts are part of the cache's name, so a changed menu never gets the old images.
+                var texts = Encoding.UTF8.GetBytes(string.Join("\n", ChildMenuButtonViews.Select(b => b.ViewModel.DataModel.Text)));
+                var id = ViewModel.DataModel.ButtonId + "_" + BitConverter.ToString(MD5.Create().ComputeHash(texts)).Replace("-", "");
+                var cache = new CBMenuSubMenuSizeMenuButtonCache(id, p.Width, p.Height, ChildMenuButtonViews.Count);
                 var platformCode = DependencyService.Get<ICBMenuButtonCachePlatformCode>();
                 // Run off this thread so the platform code's awaits never wait for a busy UI thread.
                 cache.HasFile = Task.Run(() => platformCode.ReadSizeCache(cache)).Result;
