@@ -167,18 +167,25 @@ namespace ElteNex.Droid
 
             // After the copy in the app folder, a second copy goes to the "cbappsdebugfiles"
             // folder on external storage. The permission check runs before that folder is created.
-            var sdCard = Android.OS.Environment.ExternalStorageDirectory.Path;
-            var cbPath = System.IO.Path.Combine(sdCard, "cbappsdebugfiles");
-            var fullFileName = System.IO.Path.Combine(cbPath, fileName);
-            await GetReadWritePermissionsAsync();
-            if (!Directory.Exists(cbPath))
+            // Without permission or storage the debug copy is skipped: the image is already saved.
+            try
             {
-                Directory.CreateDirectory(cbPath);
+                var sdCard = Android.OS.Environment.ExternalStorageDirectory.Path;
+                var cbPath = System.IO.Path.Combine(sdCard, "cbappsdebugfiles");
+                var fullFileName = System.IO.Path.Combine(cbPath, fileName);
+                await GetReadWritePermissionsAsync();
+                if (!Directory.Exists(cbPath))
+                {
+                    Directory.CreateDirectory(cbPath);
+                }
+                StreamWriter sw = new StreamWriter(fullFileName);
+                imageData.SaveTo(sw.BaseStream);
+                sw.Flush();
+                sw.Close();
             }
-            StreamWriter sw = new StreamWriter(fullFileName);
-            imageData.SaveTo(sw.BaseStream);
-            sw.Flush();
-            sw.Close();
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+            }
 
             return true;
         }

@@ -1,6 +1,7 @@
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
+using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using ElteNex.TransactionControls;
@@ -58,7 +59,7 @@ namespace ElteNex.Droid
         public string GetDefaultOrientation()
         {
             MainActivity activity = context as MainActivity;
-            var service = activity.GetSystemService("window");
+            var service = activity.GetSystemService("window").JavaCast<IWindowManager>();
             if (service != null && service is IWindowManager)
             {
                 var wm = (IWindowManager)service;

@@ -261,6 +261,7 @@ namespace ElteNex.Droid
             {
                 Directory.CreateDirectory(idSubDir);
             }
+            docFileStream?.Close();
             docFileStream = System.IO.File.Create(fileName);
             docFilePath = fileName;
             return true;

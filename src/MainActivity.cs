@@ -80,7 +80,10 @@ namespace ElteNex.Droid
                 Thread.DefaultUncaughtExceptionHandler = new CustomGlobalExceptionHandler_Droid(this);
             };
 
+            // Unhooked first, so a recreated activity does not report each exception again.
+            AppDomain.CurrentDomain.UnhandledException -= CurrentDomain_UnhandledException;
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
+            System.Threading.Tasks.TaskScheduler.UnobservedTaskException -= TaskScheduler_UnobservedTaskException;
             System.Threading.Tasks.TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
 
             Xamarin.Essentials.Platform.Init(this, bundle);
@@ -157,7 +160,7 @@ namespace ElteNex.Droid
             }
         }
 
-        private void TaskScheduler_UnobservedTaskException(object sender, System.Threading.Tasks.UnobservedTaskExceptionEventArgs e)
+        private static void TaskScheduler_UnobservedTaskException(object sender, System.Threading.Tasks.UnobservedTaskExceptionEventArgs e)
         {
             GlobalExceptionHandler_Droid.Instance.AnExceptionOccurred("", e.Exception.ToString());
         }

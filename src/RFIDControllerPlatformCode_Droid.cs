@@ -44,6 +44,7 @@ namespace ElteNex.Droid
 					return i;
 			return null;
         }
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		private void GetAvailableReaders()
 		{
 			bool SerialFailed = false;
@@ -144,6 +145,7 @@ namespace ElteNex.Droid
 				System.Console.WriteLine("Disconnecting from " + readers[idx].HostName);
 				readers[idx].ConnectionStatus = CBRFIDReader.ConnectionState.Disconnecting;
 				readers[idx].ZebraRfidReader.Disconnect();
+				readers[idx].ConnectionStatus = CBRFIDReader.ConnectionState.Disconnected;
 				parentController.ConnectionStateChanged(readers[idx]);
 			}
 		}
@@ -175,9 +177,8 @@ namespace ElteNex.Droid
 			try
 			{
 				System.Console.WriteLine("ConnectReaderSync " + idx + ": Available readers : " + readers.Count);
-				// Only an empty list is guarded here. An idx past the end of a shrunken list
-				// throws ArgumentOutOfRangeException, which neither catch block handles.
-				if (readers.Count > 0)
+				// An idx past the end of a list that shrank since the connect was queued is skipped.
+				if (idx < readers.Count)
 				{
 					readers[idx].ConnectionStatus = CBRFIDReader.ConnectionState.Connecting;
 					if (readers[idx].ZebraRfidReader == null)
@@ -267,6 +268,7 @@ namespace ElteNex.Droid
 		}
 		#endregion
 		#region IRFIDReaderEventHandler Implementation
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void RFIDReaderAppeared(ReaderDevice readerDevice)
         {
 			CBRFIDReader_Droid reader = new CBRFIDReader_Droid()
@@ -281,6 +283,7 @@ namespace ElteNex.Droid
 			readers.Add(reader);
 			parentController.ReaderAppeared(readers.IndexOf(reader), reader);
 		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void RFIDReaderDisappeared(ReaderDevice readerDevice)
         {
 			if (readers != null)

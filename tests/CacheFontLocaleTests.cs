@@ -105,6 +105,17 @@ public class CacheFontLocaleTests
     }
 
     [Fact]
+    public async Task MenuButtonCache_SubMenuImageIsSavedWithoutExternalStorage()
+    {
+        var cache = Start<ICBMenuButtonCachePlatformCode>();
+        // No storage mounted: a plain file stands where its folder would be.
+        StandInDevice.ExternalStorageDirectory = Path.Combine(Personal, "unmounted");
+        File.WriteAllText(StandInDevice.ExternalStorageDirectory, "");
+        Assert.True(await cache.WriteSubMenuImage(SKData.CreateCopy(new byte[] { 1, 2, 3 }), "sub.png"));
+        Assert.Equal(new byte[] { 1, 2, 3 }, (await cache.ReadSubMenuImage("sub.png")).ToArray());
+    }
+
+    [Fact]
     public async Task MenuButtonCache_WriteSubMenuImageAsksForMissingStoragePermission()
     {
         // Refused at the start, so storage permission is missing when the image is written.

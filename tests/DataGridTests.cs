@@ -87,6 +87,21 @@ public class DataGridTests
 		}
 	}
 
+	// An icon named after no drawable is left out of the map, and its cell stays empty.
+	[Fact]
+	public void IconNamedAfterNoDrawableLeavesItsCellEmpty()
+	{
+		Open(Rec("name", "Apple"));
+		var missing = new CBDataGridImageData { Type = CBDataGridImageData.ImageType.FileName, FileName = "nosuchicon" };
+		grid.IconImageDataList = new List<CBDataGridImageData> { missing };
+		grid.Records = new List<RunningDataRecord> { Rec("name", "Fig", "icon", missing) };
+		StandInDevice.DrawFrames(1);
+		var cols = grid.ColumnConfigs;
+		Assert.Equal(new[] { "Fig" }, FirstColumn);
+		using (var shot = Shot())
+			Assert.Equal(SKColors.White, shot.GetPixel(cols[0].Width + cols[1].Width + cols[2].Width / 2, (int)RowY(0)));
+	}
+
 	[Fact]
 	public void SingleSelect()
 	{

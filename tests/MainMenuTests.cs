@@ -116,6 +116,21 @@ public class MainMenuTests
         Assert.Equal(page == 2, DotFilled(SKBitmap.Decode(shot), 2, 1));
     }
 
+    // The menu's own Forms properties reach its view: a disabled menu takes no taps.
+    [Fact]
+    public void DisabledMenuTakesNoTaps()
+    {
+        var menu = Launch(Config(2, 0));
+        var pressed = new List<string>();
+        menu.ButtonPressed += pressed.Add;
+        menu.IsEnabled = false;
+        TapOn(menu.TopSubMenuView.ChildMenuButtonViews[1].ViewModel.PositionAndSize);
+        Assert.Empty(pressed);
+        menu.IsEnabled = true;
+        TapOn(menu.TopSubMenuView.ChildMenuButtonViews[1].ViewModel.PositionAndSize);
+        Assert.Equal(new[] { "b1" }, pressed);
+    }
+
     [Fact]
     public void PressedButtonIsDrawnPressedReleaseActsMovingOffDoesNot()
     {

@@ -166,7 +166,7 @@ public class RfidTests
         Assert.False(code.StopInventoryScan());
         Connect(1);
         code.DisconnectFromDeviceAsync(1);
-        Assert.Equal("state 1 Disconnecting", Logged().Last());
+        Assert.Equal("state 1 Disconnected", Logged().Last());
         Assert.False(b.RFIDReader.IsConnected);
     }
 

@@ -187,7 +187,8 @@ namespace ElteNex.Droid.CustomNativeControls
 		{
 			if (parentCBDataGrid == null || parentCBDataGrid.Options == null || parentCBDataGrid.IsDisposed)
 			{
-				return null;
+				// RecyclerView needs a holder: an empty row.
+				return new CBDataGridViewHolder(new RelativeLayout(context), new List<Android.Views.View>(), OnClick, OnLongPress);
 			}
 
 			RelativeLayout layout = new RelativeLayout(context);
@@ -216,7 +217,7 @@ namespace ElteNex.Droid.CustomNativeControls
 						TextView tv = new TextView(context);
 						tv.Typeface = renderer.rowFont;
 						if (parentCBDataGrid.Options.DataFontIsBold)
-							tv.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+							tv.SetTypeface(renderer.rowFont, Android.Graphics.TypefaceStyle.Bold);
 						tv.TextSize = (float)parentCBDataGrid.Options.DataFontSize.Value;
 						tv.SetPadding(parentCBDataGrid.Options.HorizPadding.Value, 0, parentCBDataGrid.Options.HorizPadding.Value, 0);
 						RelativeLayout.LayoutParams lp = new RelativeLayout.LayoutParams(col.Width, parentCBDataGrid.Options.DataHeight.Value);
@@ -356,9 +357,10 @@ namespace ElteNex.Droid.CustomNativeControls
 			this.RowView = itemView;
 			this.ColumnViews = columnViews;
 			// AdapterPosition is read when the tap happens, so the index reflects the row's
-			// current place in the list rather than where it was when it was bound.
-			itemView.Click += (sender, e) => listener(this.AdapterPosition);
-			itemView.LongClick += (sender, e) => longPressListener(this.AdapterPosition);
+			// current place in the list rather than where it was when it was bound. While the list
+			// is being updated a row has no position, and the tap is ignored.
+			itemView.Click += (sender, e) => { if (this.AdapterPosition != RecyclerView.NoPosition) listener(this.AdapterPosition); };
+			itemView.LongClick += (sender, e) => { if (this.AdapterPosition != RecyclerView.NoPosition) longPressListener(this.AdapterPosition); };
 		}
 	}
 }

@@ -96,7 +96,7 @@ namespace ElteNex.Droid.CustomNativeControls
 					tv.Tag = i;
 
 					if (parentCBDataGrid.Options.HeadingFontIsBold)
-						tv.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+						tv.SetTypeface(headingsFont, Android.Graphics.TypefaceStyle.Bold);
 
 					tv.Gravity = Android.Views.GravityFlags.CenterVertical;
 					tv.TextSize = (float)parentCBDataGrid.Options.HeadingFontSize.Value;
@@ -186,9 +186,9 @@ namespace ElteNex.Droid.CustomNativeControls
 					for (int i = 0; i < numTotalHeadings; i++)
 					{
 						Android.Views.View child = rl.GetChildAt(i);
-						// The tap X is compared with each heading's laid-out left and right edges,
-						// both bounds inclusive.
-						if (child.Left <= xPos && child.Right >= xPos)
+						// The tap X is compared with each heading's laid-out left and right edges;
+						// the right edge is the next heading's left, so it belongs to that one.
+						if (child.Left <= xPos && child.Right > xPos)
 							parentCBDataGrid.ClickedOnColumnHeading(parentCBDataGrid.ColumnConfigs[i]);
 					}
 				}
@@ -302,7 +302,7 @@ namespace ElteNex.Droid.CustomNativeControls
 					else
 					{
 						//image source - embedded image file
-						int imgId = (int)typeof(Resource.Drawable).GetField(imageData.FileName).GetValue(null);
+						int imgId = (int)(typeof(Resource.Drawable).GetField(imageData.FileName)?.GetValue(null) ?? -1);
 						if (imgId != -1)
 						{
 							bmp = Android.Graphics.BitmapFactory.DecodeResource(this.Context.Resources, imgId);
@@ -400,7 +400,7 @@ namespace ElteNex.Droid.CustomNativeControls
 			TextView headingTV = new TextView(this.Context);
 			headingTV.Typeface = headingsFont;
 			if (parentCBDataGrid.Options.HeadingFontIsBold)
-				headingTV.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+				headingTV.SetTypeface(headingsFont, Android.Graphics.TypefaceStyle.Bold);
 			// The size is set in raw pixels here, while the real headings use the default sp unit.
 			// The measurement is then scaled by pxFactor instead.
 			headingTV.SetTextSize(Android.Util.ComplexUnitType.Px, (float)options.HeadingFontSize.Value);
@@ -409,7 +409,7 @@ namespace ElteNex.Droid.CustomNativeControls
 			TextView dataTV = new TextView(this.Context);
 			dataTV.Typeface = rowFont;
 			if (parentCBDataGrid.Options.DataFontIsBold)
-				dataTV.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+				dataTV.SetTypeface(rowFont, Android.Graphics.TypefaceStyle.Bold);
 			dataTV.SetTextSize(Android.Util.ComplexUnitType.Px, (float)options.DataFontSize.Value);
 			Android.Graphics.Paint rowPaint = dataTV.Paint;
 

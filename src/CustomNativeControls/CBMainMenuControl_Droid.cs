@@ -360,6 +360,10 @@ namespace ElteNex.Droid.CustomNativeControls
 
 
                     output.CopyTo(renderTarget);
+                    input.Destroy();
+                    output.Destroy();
+                    script.Destroy();
+                    renderScript.Destroy();
                 }
             }
 

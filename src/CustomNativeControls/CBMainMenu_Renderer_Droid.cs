@@ -76,6 +76,7 @@ namespace ElteNex.Droid.CustomNativeControls
 
     protected override void OnElementPropertyChanged (object sender, PropertyChangedEventArgs e)
     {
+      base.OnElementPropertyChanged (sender, e);
       var changedProperty =  e.PropertyName;
     }
 

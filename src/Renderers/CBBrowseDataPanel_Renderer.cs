@@ -24,6 +24,12 @@ namespace ElteNex.Droid.Renderers
 		{
 			base.OnElementChanged(e);
 
+			// Unhook from a replaced element first, so touches are not fed to the detector twice.
+			if (e.OldElement != null)
+			{
+				this.Touch -= HandleTouch;
+			}
+
 			if (this.Element != null)
 			{
 				this.VerticalScrollBarEnabled = false;

@@ -28,6 +28,15 @@ namespace ElteNex.Droid.Renderers
 		{
 			base.OnElementChanged(e);
 
+			// Unhook from a replaced element first, so it no longer calls into this renderer and
+			// touches are not fed to the detector twice.
+			if (e.OldElement != null)
+			{
+				((e.OldElement) as CBGrid).OnMeasureColumns -= CbGrid_OnMeasureColumns;
+				this.GenericMotion -= HandleGenericMotion;
+				this.Touch -= HandleTouch;
+			}
+
 			// Element is null when the renderer is being detached, so handlers are wired only
 			// while an element is attached.
 			if (this.Element != null)

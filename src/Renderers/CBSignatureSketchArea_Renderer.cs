@@ -75,7 +75,7 @@ namespace ElteNex.Droid.Renderers
 					var yColor = (double)color.G;
 					var zColor = (double)color.B;
 
-					var workingBmp = Bitmap.CreateBitmap(rawBmp);
+					var workingBmp = rawBmp.Copy(Bitmap.Config.Argb8888, true);
 
 					//Erase the bitmap and give it a new color
 					Color bgColor = Android.Graphics.Color.Argb(255, (int)(xColor * 255), (int)(yColor * 255), (int)(zColor * 255));

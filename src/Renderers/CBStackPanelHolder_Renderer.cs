@@ -27,6 +27,12 @@ namespace ElteNex.Droid.Renderers
 		{
 			base.OnElementChanged(e);
 
+			// Unhook from a replaced element first, so touches are not fed to the detector twice.
+			if (e.OldElement != null)
+			{
+				this.Touch -= HandleTouch;
+			}
+
 			if (this.Element != null)
 			{
 				var formsElement = this.Element;

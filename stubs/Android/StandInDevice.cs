@@ -430,7 +430,7 @@ namespace Android
             public override Context ApplicationContext => App;
 
             public override Java.Lang.Object GetSystemService(string name) =>
-                name == WindowService ? new WindowManager() : name == InputMethodService ? new Views.InputMethods.InputMethodManager() : (Java.Lang.Object)null;
+                name == WindowService ? new WindowManagerImpl() : name == InputMethodService ? new Views.InputMethods.InputMethodManager() : (Java.Lang.Object)null;
 
             public override void SendBroadcast(Intent intent) => Post(() => Deliver(intent));
 

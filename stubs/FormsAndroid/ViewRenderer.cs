@@ -122,8 +122,6 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (e.PropertyName == "X" || e.PropertyName == "Y" || e.PropertyName == "Width" || e.PropertyName == "Height")
                 ((IRenderer)this).LayoutFromElement();
-            else if (e.PropertyName == VisualElement.BackgroundColorProperty.PropertyName)
-                UpdateBackground();
             OnElementPropertyChanged(sender, e);
         }
 
@@ -148,7 +146,14 @@ namespace Xamarin.Forms.Platform.Android
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) { }
 
-        protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e) { }
+        // The element's own properties reach the native view here, so an override that skips the base loses them.
+        protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == VisualElement.BackgroundColorProperty.PropertyName)
+                UpdateBackground();
+            else if (e.PropertyName == VisualElement.IsEnabledProperty.PropertyName && Control != null)
+                Control.Enabled = Element.IsEnabled;
+        }
 
         protected void SetNativeControl(TNativeView control)
         {

@@ -14,7 +14,10 @@ namespace Android.Graphics
 
         internal SKBitmap SKBitmap;
 
-        internal Bitmap(SKBitmap bitmap) { SKBitmap = bitmap; }
+        // As on Android, only a bitmap made blank or copied as mutable can be erased or drawn on.
+        internal Bitmap(SKBitmap bitmap, bool mutable = false) { SKBitmap = bitmap; IsMutable = mutable; }
+
+        internal bool IsMutable { get; }
 
         public int Width => SKBitmap.Width;
 
@@ -24,7 +27,7 @@ namespace Android.Graphics
         {
             var bitmap = new SKBitmap(new SKImageInfo(width, height, SKColorType.Bgra8888, SKAlphaType.Premul));
             bitmap.Erase(SKColors.Transparent);
-            return new Bitmap(bitmap);
+            return new Bitmap(bitmap, true);
         }
 
         // Android's int ARGB colours lie in memory (little-endian) as unpremultiplied BGRA bytes.
@@ -39,11 +42,15 @@ namespace Android.Graphics
             return new Bitmap(bitmap);
         }
 
-        public static Bitmap CreateBitmap(Bitmap source) => new Bitmap(source.SKBitmap.Copy());
+        public Bitmap Copy(Config config, bool isMutable) => new Bitmap(SKBitmap.Copy(), isMutable);
 
         public int GetPixel(int x, int y) => (int)(uint)SKBitmap.GetPixel(x, y);
 
-        public void EraseColor(int color) => SKBitmap.Erase(new SKColor((uint)color));
+        public void EraseColor(int color)
+        {
+            if (!IsMutable) throw new Java.Lang.IllegalStateException("cannot erase immutable bitmaps");
+            SKBitmap.Erase(new SKColor((uint)color));
+        }
 
         public bool Compress(CompressFormat format, int quality, Stream stream) => SKBitmap.Encode(stream, SKEncodedImageFormat.Png, quality);
 

@@ -7,7 +7,7 @@ namespace Android.Graphics
     {
         internal readonly SKCanvas SKCanvas;
 
-        public Canvas(Bitmap bitmap) : this(new SKCanvas(bitmap.SKBitmap), bitmap.Width, bitmap.Height) { }
+        public Canvas(Bitmap bitmap) : this(new SKCanvas(bitmap.IsMutable ? bitmap.SKBitmap : throw new Java.Lang.IllegalStateException("Immutable bitmap passed to Canvas constructor")), bitmap.Width, bitmap.Height) { }
 
         internal Canvas(SKCanvas canvas, int width, int height) { SKCanvas = canvas; Width = width; Height = height; }
 

@@ -23,7 +23,12 @@ namespace Android.Views.InputMethods
 
 namespace Android
 {
-    class WindowManager : Java.Lang.Object, Views.IWindowManager
+    // The window service's class is not bound: it comes as a plain Java.Lang.Object, and only JavaCast gives
+    // its IWindowManager (through the interface's invoker), as under Xamarin.Android.
+    class WindowManagerImpl : Java.Lang.Object
     {
+        internal sealed class Invoker : Java.Lang.Object, Views.IWindowManager
+        {
+        }
     }
 }

@@ -56,6 +56,11 @@ namespace Java.Lang
         public IllegalArgumentException(string message) : base(message) { }
     }
 
+    public class IllegalStateException : Exception
+    {
+        public IllegalStateException(string message) : base(message) { }
+    }
+
     public class Thread : Object
     {
         internal static readonly Thread Main = new Thread();

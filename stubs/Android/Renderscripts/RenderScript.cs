@@ -7,6 +7,10 @@ namespace Android.Renderscripts
     public class RenderScript
     {
         public static RenderScript Create(Content.Context context) => new RenderScript();
+
+        public void Destroy()
+        {
+        }
     }
 
     public enum AllocationUsage { Script = 1 }
@@ -34,6 +38,8 @@ namespace Android.Renderscripts
         public static Allocation CreateTyped(RenderScript rs, Type type) => new Allocation { Pixels = new SKBitmap(type.Info) };
 
         public void CopyTo(Bitmap bitmap) => Pixels.PeekPixels().ReadPixels(bitmap.SKBitmap.Info, bitmap.SKBitmap.GetPixels(), bitmap.SKBitmap.RowBytes);
+
+        public void Destroy() => Pixels.Dispose();
     }
 
     public class ScriptIntrinsicBlur
@@ -46,6 +52,8 @@ namespace Android.Renderscripts
         public void SetRadius(float radius) => this.radius = radius;
 
         public void SetInput(Allocation input) => this.input = input;
+
+        public void Destroy() => input = null;
 
         // RenderScript's Gaussian weights use sigma = 0.4 * radius + 0.6, and its edge pixels are clamped:
         // the input is padded with its edge pixels (Skia's raster blur treats outside as transparent).

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Android's Android.Runtime attributes and resource id manager (Android platform, not available here).
+// Stand-in for Xamarin.Android's Android.Runtime attributes, JavaCast and resource id manager (Android platform, not available here).
 using System;
 
 namespace Android.Runtime
@@ -16,6 +16,20 @@ namespace Android.Runtime
         public string FullName { get; }
 
         public bool IsApplication { get; set; }
+    }
+
+    public static class Extensions
+    {
+        // A bound type or interface passes as it is; an unbound Java object gets the invoker of the interface
+        // that its Java class implements; anything else cannot be converted.
+        public static TResult JavaCast<TResult>(this Java.Lang.Object instance) where TResult : class
+        {
+            if (instance == null || instance is TResult)
+                return instance as TResult;
+            if (instance is WindowManagerImpl && typeof(TResult) == typeof(Views.IWindowManager))
+                return (TResult)(object)new WindowManagerImpl.Invoker();
+            throw new InvalidCastException("Unable to convert instance of type '" + instance.GetType() + "' to type '" + typeof(TResult) + "'.");
+        }
     }
 
     public static class ResourceIdManager

@@ -49,6 +49,7 @@ namespace Android.Views
         public bool VerticalScrollBarEnabled { get; set; }
         public bool HorizontalScrollBarEnabled { get; set; }
         public bool DrawingCacheEnabled { get; set; }
+        public bool Enabled { get; set; } = true;
         public bool IsFocused => focused == this;
 
         // The window's token while the view is in the top activity's content tree, as on Android.
@@ -155,8 +156,11 @@ namespace Android.Views
         public void SetOnTouchListener(IOnTouchListener l) => touchListener = l;
 
         // The Touch handlers (Handled is true unless they clear it) or the touch listener come first, then the view's own handling.
+        // As on Android, a disabled view's handlers and listener hear nothing.
         public virtual bool DispatchTouchEvent(MotionEvent e)
         {
+            if (!Enabled)
+                return OnTouchEvent(e);
             if (Touch != null)
             {
                 var args = new TouchEventArgs(true, e);

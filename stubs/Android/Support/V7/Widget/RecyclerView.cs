@@ -14,6 +14,8 @@ namespace Android.Support.V7.Widget
         Adapter adapter;
         LayoutManager layoutManager;
 
+        public const int NoPosition = -1;
+
         public RecyclerView(Context context) : base(context) { }
 
         public RecyclerView(Context context, IAttributeSet attrs) : base(context) { }
@@ -99,7 +101,7 @@ namespace Android.Support.V7.Widget
 
             public View ItemView { get; }
 
-            public int AdapterPosition { get; internal set; } = -1;
+            public int AdapterPosition { get; internal set; } = NoPosition;
         }
 
         public abstract class LayoutManager : Java.Lang.Object
