@@ -9,13 +9,10 @@ using ElteNex.Views.MainMenu;
 using SkiaSharp;
 using Xamarin.Forms;
 using Xunit;
+using static AppFiles;
 
 public class AppStartTests : IDisposable
 {
-    static readonly string Personal = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-    static readonly string Settings = Path.Combine(Personal, "settings.txt");
-    static readonly string SystemConfig = Path.Combine(Personal, "systemConfig.xml");
-    static string InitialFile => Path.Combine(StandInDevice.ExternalStorageDirectory, "Download", "eltenexsettings.xml");
 
     public AppStartTests()
     {

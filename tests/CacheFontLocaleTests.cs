@@ -11,13 +11,12 @@ using ElteNex.Views.Menu;
 using SkiaSharp;
 using Xamarin.Forms;
 using Xunit;
+using static AppFiles;
 
 // Jobs 11-15: the icon, menu button and watermark caches, the font from assets and the locale, reached as the
 // shared code reaches them (DependencyService in an app started on the stand-in device).
 public class CacheFontLocaleTests
 {
-    static readonly string Personal = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-
     static T Start<T>(string locale = "en_US", bool permissionAnswer = true) where T : class
     {
         StandInDevice.Reset();

@@ -9,10 +9,11 @@ using ElteNex.Droid;
 using FormsVideoLibrary;
 using Xamarin.Forms;
 using Xunit;
+using static AppFiles;
 
 public class CrashAndPickerTests
 {
-    static readonly string Log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "exceptions.log");
+    static readonly string Log = Path.Combine(Personal, "exceptions.log");
 
     class PreviousHandler : Java.Lang.Object, Java.Lang.Thread.IUncaughtExceptionHandler
     {

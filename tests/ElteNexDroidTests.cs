@@ -5,14 +5,11 @@ using ElteNex.Data;
 using ElteNex.Droid;
 using Xamarin.Forms;
 using Xunit;
+using static AppFiles;
 
 public class ElteNexDroidTests : IDisposable
 {
-    static readonly string Personal = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-    static readonly string Settings = Path.Combine(Personal, "settings.txt");
-    static readonly string SystemConfig = Path.Combine(Personal, "systemConfig.xml");
     static readonly string Docs = Path.Combine(Personal, "DownloadedDocs");
-    static string InitialFile => Path.Combine(StandInDevice.ExternalStorageDirectory, "Download", "eltenexsettings.xml");
 
     // The files are removed after each test too: a later test's app would start with these settings.
     public void Dispose()

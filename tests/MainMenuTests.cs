@@ -9,12 +9,11 @@ using ElteNex.Views.MainMenu;
 using SkiaSharp;
 using Xamarin.Forms;
 using Xunit;
+using static AppFiles;
 
 // Job 25: the main menu on the app's main page, built from the saved system config.
 public class MainMenuTests
 {
-    static readonly string Personal = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-
     // The top menu "Main" holds the sub-menu "Stock" (first button) and then `main` buttons.
     static string Config(int main, int stock) =>
         "<systemConfig><setting name=\"menuPageIndicatorRadius\" value=\"12\"/><menu title=\"Main\"><menu id=\"stock\" title=\"Stock\">" +

@@ -8,10 +8,10 @@ using Com.Zebra.Rfid.Api3;
 using ElteNex;
 using ElteNex.HardwareFeatures.RFID;
 using Xunit;
+using static AppFiles;
 
 public class RfidTests
 {
-    static readonly string Settings = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "settings.txt");
     readonly List<string> log = new List<string>();
     readonly List<List<CBRFIDTagData>> reads = new List<List<CBRFIDTagData>>();
     App app;
