@@ -173,9 +173,11 @@ namespace Android.Views
         }
 
         // A clickable view takes the sequence: LongClick after 500 ms held in place, else Click on an up within the view.
+        // Disabled, it still takes the touches but does neither, as on Android.
         public virtual bool OnTouchEvent(MotionEvent e)
         {
             if (Click == null && LongClick == null) return false;
+            if (!Enabled) return true;
             float x = e.GetX(), y = e.GetY();
             switch (e.Action)
             {
